@@ -450,6 +450,7 @@ namespace ModTags
                 this.tagIcon = tagIcon;
                 this.tag = tag;
                 sprite.scale = 24f / Math.Max(sprite.width, sprite.height);
+                sprite.color = tagIcon.color;
                 this.tag = tag;
                 description = tag == "" ? "Untagged" : string.IsNullOrWhiteSpace(tag) ? $"Custom tag {tag.Length}" : tag;
                 SetNextFocusable(pointer, pointer, pointer, pointer, pointer);
