@@ -46,6 +46,8 @@ public static class Host
 
     public static List<TagButton> TagButtons => [.. ConfigContainer.menuTab.items.OfType<TagButton>().Where(b => !b.isHidden).OrderByDescending(b => b.pos.y)];
 
+    public static bool LabelShown(TagButton button) => button.myContainer.children.OfType<FLabel>().Any(l => l.isVisible);
+
     public static void Run(string line)
     {
         string[] words = line.Split(' ');
@@ -116,7 +118,7 @@ public static class Host
         MenuModList list = ConfigContainer.menuTab.modList;
         StringBuilder screen = new("tags:\n");
         foreach (TagButton b in TagButtons)
-            screen.AppendLine($"  {b.description,-16} icon {b.sprite.element.name + " " + ColorToHex(b.sprite.color),-32} label {(b.myContainer.children.OfType<FLabel>().Any(l => l.isVisible) ? "shown" : "-"),-6} edge {Name(b.colorEdge)}{(b.greyedOut ? " greyed" : "")}");
+            screen.AppendLine($"  {b.description,-16} icon {b.sprite.element.name + " " + ColorToHex(b.sprite.color),-32} label {(LabelShown(b) ? "shown" : "-"),-6} edge {Name(b.colorEdge)}{(b.greyedOut ? " greyed" : "")}");
         screen.AppendLine("mods:");
         foreach (ModButton b in list.visibleModButtons)
         {

@@ -6,7 +6,7 @@ using static Menu.Remix.MenuModList;
 public class MenuTests : GameTest
 {
     static bool[] On => [.. List.sortedModButtons.OrderBy(b => b.ModID).Select(b => b.selectEnabled)];
-    static string[] Labelled => [.. Host.TagButtons.Where(b => b.myContainer.children.OfType<FLabel>().Any(l => l.isVisible)).Select(b => b.description)];
+    static string[] Labelled => [.. Host.TagButtons.Where(Host.LabelShown).Select(b => b.description)];
     static (ModButton, ModButton) Separators => (ModButton._ButtonAboveSeparator, ModButton._ButtonBelowSeparator);
 
     [Fact]
