@@ -46,6 +46,8 @@ public static class Host
 
     public static List<TagButton> TagButtons => [.. ConfigContainer.menuTab.items.OfType<TagButton>().Where(b => !b.isHidden).OrderByDescending(b => b.pos.y)];
 
+    public static ModButton Mod(string id) => ConfigContainer.menuTab.modList.sortedModButtons.First(b => b.ModID == id);
+
     public static bool LabelShown(TagButton button) => button.myContainer.children.OfType<FLabel>().Any(l => l.isVisible);
 
     public static void Run(string line)
@@ -68,7 +70,7 @@ public static class Host
                 ConfigContainer.FocusedElement = TagButtons[int.Parse(words[1]) - 1];
                 break;
             case "mod":
-                ConfigContainer.FocusedElement = ConfigContainer.menuTab.modList.sortedModButtons.First(b => b.ModID == words[1]);
+                ConfigContainer.FocusedElement = Mod(words[1]);
                 break;
             case "up" or "down" or "left" or "right":
                 UIfocusable.NextDirection dir = Enum.Parse<UIfocusable.NextDirection>(words[0], true);

@@ -39,6 +39,6 @@ public abstract class GameTest : IDisposable
     protected static string Saved(string key) => JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(Path.Combine("ModConfigs", Plugin.PLUGIN_ID + ".json")))[key];
     protected static MenuModList List => ConfigContainer.menuTab.modList;
     protected static string[] Shown => [.. List.visibleModButtons.Select(b => b.ModID)];
-    protected static MenuModList.ModButton Mod(string id) => List.sortedModButtons.Single(b => b.ModID == id);
+    protected static MenuModList.ModButton Mod(string id) => Host.Mod(id);
     protected static string[] TagOrder => [.. Host.TagButtons.Select(b => b.description)];
 }
