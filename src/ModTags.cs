@@ -8,8 +8,8 @@ namespace ModTags
         public static string ToTitleCase(this string source, CultureInfo culture) => culture.TextInfo.ToTitleCase(source.ToLower());
         public static string ToTitleCase(this string source) => source.ToTitleCase(CultureInfo.CurrentUICulture);
         public static IList<T> Swap<T>(this IList<T> list, int indexA, int indexB) {
-            T vS = list[indexB]; T vO = list[indexA];
-            list[indexA] = vS; list[indexB] = vO;
+            T b = list[indexB]; T a = list[indexA];
+            list[indexA] = b; list[indexB] = a;
             return list;
         }
         public static IList<T> Swap<T>(this IList<T> list, T a, T b) {

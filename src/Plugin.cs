@@ -88,10 +88,10 @@ namespace ModTags
                 {
                     foreach(ModButton modButton in list.sortedModButtons)
                     {
-                        ModButton.IconContext temp = modButton._curIcon;
+                        ModButton.IconContext icon = modButton._curIcon;
                         modButton._curIcon = ModButton.IconContext.Selected;
-                        if (modButton._curIcon == temp) modButton._curIcon = ModButton.IconContext.Normal;
-                        modButton._UpdateIcon(temp);
+                        if (modButton._curIcon == icon) modButton._curIcon = ModButton.IconContext.Normal;
+                        modButton._UpdateIcon(icon);
                     }
                 }
                 list.RefreshVisibleButtons();
@@ -151,7 +151,7 @@ namespace ModTags
 
         private void MenuModList_RefreshVisibleButtons(On.Menu.Remix.MenuModList.orig_RefreshVisibleButtons orig, MenuModList self)
         {
-            List<ModButton> temp = self.sortedModButtons;
+            List<ModButton> sorted = self.sortedModButtons;
             if (!changedSeparators)
             {
                 buttonAboveSeparator = ModButton._ButtonAboveSeparator;
@@ -162,7 +162,7 @@ namespace ModTags
             {
                 if (filter.Count > 0)
                 {
-                    self.sortedModButtons = [.. temp.Where(button => modTags.ModInTags(button.ModID, filter))];
+                    self.sortedModButtons = [.. sorted.Where(button => modTags.ModInTags(button.ModID, filter))];
                     ModButton._ButtonBelowSeparator = null;
                     ModButton._ButtonAboveSeparator = null;
                     changed = true;
@@ -172,12 +172,12 @@ namespace ModTags
                     if (self.sortedModButtons.Count > 0)
                     {
                         ModButton._ButtonAboveSeparator = self.sortedModButtons.Last();
-                        IEnumerable<ModButton> rest = temp.Except(self.sortedModButtons);
+                        IEnumerable<ModButton> rest = sorted.Except(self.sortedModButtons);
                         ModButton._ButtonBelowSeparator = rest.FirstOrDefault();
                         self.sortedModButtons.AddRange(rest);
                         changed = true;
                     }
-                    else self.sortedModButtons = temp;
+                    else self.sortedModButtons = sorted;
                 }
             }
             if (changedSeparators != changed)
@@ -190,7 +190,7 @@ namespace ModTags
                 changedSeparators = changed;
             }
             orig(self);
-            self.sortedModButtons = temp;
+            self.sortedModButtons = sorted;
         }
 
         private void ListButton_Update(On.Menu.Remix.MenuModList.ListButton.orig_Update orig, ListButton self)
@@ -362,15 +362,15 @@ namespace ModTags
             }
             public bool AddMod(string id, string tag)
             {
-                bool flag = FromMod(id).Add(tag);
+                bool added = FromMod(id).Add(tag);
                 UpdateModTags(id);
-                return flag;
+                return added;
             }
             public bool RemoveMod(string id, string tag)
             {
-                bool flag = FromMod(id).Remove(tag);
+                bool removed = FromMod(id).Remove(tag);
                 UpdateModTags(id);
-                return flag;
+                return removed;
             }
 
         }
@@ -389,8 +389,8 @@ namespace ModTags
                         switch (dir)
                         {
                             case UIfocusable.NextDirection.Left:
-                                ModButton temp = menuPointer.GetLastActiveModButton();
-                                if (list.visibleModButtons.Contains(temp)) return temp;
+                                ModButton lastActive = menuPointer.GetLastActiveModButton();
+                                if (list.visibleModButtons.Contains(lastActive)) return lastActive;
                                 return list.visibleModButtons.FirstOrDefault();
                             case UIfocusable.NextDirection.Up:
                                 index--;
@@ -518,11 +518,11 @@ namespace ModTags
                 }
                 else if (!tagging)
                 {
-                    bool f = buttons.Any(button => !button.selectEnabled);
-                    int num = list._currentSelections.Length;
+                    bool anyOff = buttons.Any(button => !button.selectEnabled);
+                    int selections = list._currentSelections.Length;
                     foreach (ModButton modButton in buttons)
                     {
-                        if (f) list._ToggleMod_SubEnable(modButton, ref num);
+                        if (anyOff) list._ToggleMod_SubEnable(modButton, ref selections);
                         else list._ToggleMod_SubDisable(modButton);
                     }
                     list.RefreshAllButtons();
