@@ -405,7 +405,7 @@ namespace ModTags
                                 return null;
                         }
                         if (index < 0) return list._roleButtons[0];
-                        else if (index >= tagButtons.Count()) return FocusMenuPointer.MenuTab.ApplyButton;
+                        else if (index >= tagButtons.Count) return FocusMenuPointer.MenuTab.ApplyButton;
                         return tagButtons[index];
                     }
                     else if (ConfigContainer.FocusedElement is OpSimpleButton && dir == UIfocusable.NextDirection.Up)
